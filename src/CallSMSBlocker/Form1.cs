@@ -293,14 +293,14 @@ namespace CallSMSBlocker
 			this.chkEnabledSMSFilter.Location = new System.Drawing.Point(8, 188);
 			this.chkEnabledSMSFilter.Size = new System.Drawing.Size(160, 16);
 			this.chkEnabledSMSFilter.Text = "Enable SMS Filter";
-			this.chkEnabledSMSFilter.CheckStateChanged += new System.EventHandler(this.chkEnabledSMSFilter_CheckStateChanged);
+			this.chkEnabledSMSFilter.CheckedChanged += new System.EventHandler(this.chkEnabledSMSFilter_CheckStateChanged);
 			// 
 			// chkEnabledCallFilter
 			// 
 			this.chkEnabledCallFilter.Location = new System.Drawing.Point(8, 132);
 			this.chkEnabledCallFilter.Size = new System.Drawing.Size(160, 16);
 			this.chkEnabledCallFilter.Text = "Enable Call Filter";
-			this.chkEnabledCallFilter.CheckStateChanged += new System.EventHandler(this.chkEnabledCallFilter_CheckStateChanged);
+			this.chkEnabledCallFilter.CheckedChanged += new System.EventHandler(this.chkEnabledCallFilter_CheckStateChanged);
 			// 
 			// cboResponseCall
 			// 
@@ -349,7 +349,7 @@ namespace CallSMSBlocker
 			this.chkUnknowCaller.Location = new System.Drawing.Point(8, 88);
 			this.chkUnknowCaller.Size = new System.Drawing.Size(208, 16);
 			this.chkUnknowCaller.Text = "Block Hidden Numbers";
-			this.chkUnknowCaller.CheckStateChanged += new System.EventHandler(this.chkUnknowCaller_CheckStateChanged);
+			this.chkUnknowCaller.CheckedChanged += new System.EventHandler(this.chkUnknowCaller_CheckStateChanged);
 			// 
 			// tabLog
 			// 
@@ -448,7 +448,7 @@ namespace CallSMSBlocker
 			this.lstLists.Location = new System.Drawing.Point(8, 40);
 			this.lstLists.Size = new System.Drawing.Size(225, 192);
 			this.lstLists.View = System.Windows.Forms.View.Details;
-			this.lstLists.ItemCheck += new System.Windows.Forms.ItemCheckEventHandler(this.lstLists_ItemCheck);
+			this.lstLists.ItemChecked += new System.Windows.Forms.ItemCheckedEventHandler(this.lstLists_ItemCheck);
 			// 
 			// lista
 			// 
@@ -782,18 +782,22 @@ namespace CallSMSBlocker
 			this.mnuPop.MenuItems.Add(this.mnuPopPaste);
 			this.mnuPop.MenuItems.Add(this.menuItem1);
 			this.mnuPop.MenuItems.Add(this.mnuPopSelectAll);
+			this.mnuPop.Popup += new System.EventHandler(this.mnuPop_Popup);
 			// 
 			// mnuPopCopy
 			// 
 			this.mnuPopCopy.Text = "Copy";
+			this.mnuPopCopy.Click += new System.EventHandler(this.mnuPopCopy_Click);
 			// 
 			// mnuPopCut
 			// 
 			this.mnuPopCut.Text = "Cut";
+			this.mnuPopCut.Click += new System.EventHandler(this.mnuPopCut_Click);
 			// 
 			// mnuPopPaste
 			// 
 			this.mnuPopPaste.Text = "Paste";
+			this.mnuPopPaste.Click += new System.EventHandler(this.mnuPopPaste_Click);
 			// 
 			// menuItem1
 			// 
@@ -802,6 +806,7 @@ namespace CallSMSBlocker
 			// mnuPopSelectAll
 			// 
 			this.mnuPopSelectAll.Text = "Select All";
+			this.mnuPopSelectAll.Click += new System.EventHandler(this.mnuPopSelectAll_Click);
 			// 
 			// Form1
 			// 
@@ -891,6 +896,7 @@ namespace CallSMSBlocker
 			cSMSMgr.Debug += new Filter.SMSFilter.DebugHandler(this.cSMSMgr_Debug);
 			cSMSMgr.SMSBlocked += new Filter.SMSFilter.SMSBlockedHandler(this.cSMSMgr_SMSBlocked);
 			notifyicon.MouseDown += new System.Windows.Forms.MouseEventHandler(notifyicon_MouseDown);
+			notifyicon.ContextMenu = ctxTray;
 			this.mnuOptionSR.Checked = this.oStartup.ExistStartUpSC(AppName());
 			this.cboActiveMode.SelectedIndex=0;
 			this.cboResponseCall.SelectedIndex =0;
@@ -1215,10 +1221,10 @@ namespace CallSMSBlocker
 		}
 		
 		/// <summary>
-		/// ItemCheck fires before the checked state changes, so ActiveLists sees the old checks
+		/// ItemChecked fires after the checked state changes, so ActiveLists sees the new checks
 		/// when it reads Checked. The list set is rebuilt only while a list-based mode is selected.
 		/// </summary>
-		private void lstLists_ItemCheck(object sender, System.Windows.Forms.ItemCheckEventArgs e)
+		private void lstLists_ItemCheck(object sender, System.Windows.Forms.ItemCheckedEventArgs e)
 		{
 			if ((this.cboActiveMode.SelectedIndex == 2)|| (this.cboActiveMode.SelectedIndex == 3))
 			{
@@ -1332,9 +1338,9 @@ namespace CallSMSBlocker
 			iRejectHiddenNumber = CallSMSBlocker.Utility.RegSetting.GetSetting(AppTitle,"Options","HiddenNumbers",false);
 			b_startintray = CallSMSBlocker.Utility.RegSetting.GetSetting(AppTitle,"Options","InTray",false);
 			// The language menu item is found by reflection as "mnuLang" plus the culture name,
-			// compared without regard to case. For "zh-CHS" no field matches, so m_lang is null
-			// and the next line throws.
-			System.Windows.Forms.MenuItem m_lang = this.GetControlByName("mnuLang" + CallSMSBlocker.Resources.LoadResource.Language) as System.Windows.Forms.MenuItem;
+			// compared without regard to case; "zh-CHS" and "zh-CHT" lose their "zh-" to match
+			// mnuLangCHS and mnuLangCHT.
+			System.Windows.Forms.MenuItem m_lang = this.GetControlByName("mnuLang" + CallSMSBlocker.Resources.LoadResource.Language.Replace("zh-", "")) as System.Windows.Forms.MenuItem;
 			m_lang.Checked=true;
 			iCallFlt = CallSMSBlocker.Utility.RegSetting.GetSetting(AppTitle,"CallFilter","Enable",true);
 			iActionCall = CallSMSBlocker.Utility.RegSetting.GetSetting(AppTitle,"CallFilter","Action",0);
@@ -1746,8 +1752,8 @@ namespace CallSMSBlocker
 			// ActiveLists only passes contact numbers after a length test.
 			if (number[0]=='+')
 			{
-				int l = this.CountryCodeLength(number.Substring(2));
-				number= number.Substring(2+l,(number.Length-(2+l)));
+				int l = this.CountryCodeLength(number.Substring(1));
+				number= number.Substring(1+l,(number.Length-(1+l)));
 			}
 			// Zeros are trimmed before the non-digit characters are dropped. So in "0-0123", only
 			// the first zero goes, and the result is "0123".

@@ -244,22 +244,27 @@ namespace CallSMSBlocker
 			this.mnuPop.MenuItems.Add(this.mnuPopPaste);
 			this.mnuPop.MenuItems.Add(this.menuItem2);
 			this.mnuPop.MenuItems.Add(this.mnuPopSelectAll);
+			this.mnuPop.Popup += new System.EventHandler(this.mnuPop_Popup);
 			// 
 			// mnuPopCopy
 			// 
 			this.mnuPopCopy.Text = "Copy";
+			this.mnuPopCopy.Click += new System.EventHandler(this.mnuPopCopy_Click);
 			// 
 			// mnuPopCut
 			// 
 			this.mnuPopCut.Text = "Cut";
+			this.mnuPopCut.Click += new System.EventHandler(this.mnuPopCut_Click);
 			// 
 			// mnuPopPaste
 			// 
 			this.mnuPopPaste.Text = "Paste";
+			this.mnuPopPaste.Click += new System.EventHandler(this.mnuPopPaste_Click);
 			// 
 			// mnuPopSelectAll
 			// 
 			this.mnuPopSelectAll.Text = "Select All";
+			this.mnuPopSelectAll.Click += new System.EventHandler(this.mnuPopSelectAll_Click);
 			// 
 			// menuItem2
 			// 

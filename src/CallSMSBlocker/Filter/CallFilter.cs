@@ -310,6 +310,7 @@ namespace CallSMSBlocker.Filter
 			StartCProg();
 		}
 
+		[StructLayout(LayoutKind.Sequential)]
 		class ProcessInfo 
 		{
 			public int hProcess =0;
