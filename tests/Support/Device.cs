@@ -50,7 +50,8 @@ namespace CallSMSBlocker.Tests
 
 		/// <summary>
 		/// A Form1 made without its constructor: the fields get their declared initial values
-		/// (bBeta false), then Form1's own InitializeComponent and SetUpComponent run.
+		/// (bBeta false), then Form1's own InitializeComponent and SetUpComponent run, and the
+		/// window is shown as Application.Run shows it.
 		/// </summary>
 		public static Form1 OpenWindow()
 		{
@@ -67,6 +68,8 @@ namespace CallSMSBlocker.Tests
 			Set(form, "b_startintray", false);
 			Invoke(form, "InitializeComponent");
 			Invoke(form, "SetUpComponent");
+			form.Show();
+			Application.DoEvents();
 			return form;
 		}
 
