@@ -201,8 +201,8 @@ namespace CallSMSBlocker.Tests
 
 			Click("mnuOptionLogClear_Click");
 
-			Assert.Empty(Field<ListView>("lstSMSLog").Items);
-			Assert.Empty(Field<ListView>("lstCallLog").Items);
+			Assert.Equal(0, Field<ListView>("lstSMSLog").Items.Count);
+			Assert.Equal(0, Field<ListView>("lstCallLog").Items.Count);
 			Assert.Equal("0", Field<Label>("lblCounterSMS").Text);
 			Assert.Equal("0", Field<Label>("lblCounterCall").Text);
 		}

@@ -15,7 +15,9 @@ enum { MoveToDeletedFolder, MoveToBlockedFolder, Reject, SMSReply, Mute };
 
 #define MAX_NUMBERS 64
 
-static volatile int terminated;
+/* Each CaptureSMSMessages starts a generation of passing; TerminateSMSMessagePassing ends the
+   current one, also for a caller still waiting when the next generation starts. */
+static volatile int generation, terminated_generation = -1;
 
 int DllRegisterServer(void)
 {
@@ -40,7 +42,7 @@ void DllUnregisterServer(void)
 void CaptureSMSMessages(const WCHAR **phones, int len, int action, int response, int rejectunknow)
 {
 	char path[DEVICE_PATH_MAX], number[256];
-	terminated = 0;
+	generation++;
 	device_path(path, "sms/rule/settings.txt");
 	FILE *f = fopen(path, "w");
 	if (!f)
@@ -58,8 +60,9 @@ void CaptureSMSMessages(const WCHAR **phones, int len, int action, int response,
 int SMSMessageAvailable(char *message, char *phone)
 {
 	char text[1024], sender[256];
+	int mine = generation;
 	message[0] = phone[0] = 0;
-	for (int i = 0; i < 10 && !terminated; i++) {
+	for (int i = 0; i < 10 && terminated_generation < mine; i++) {
 		if (queue_take("sms/rule/blocked", sender, sizeof sender, text, sizeof text)) {
 			snprintf(message, 255, "%s", text);
 			snprintf(phone, 255, "%s", sender);
@@ -72,7 +75,7 @@ int SMSMessageAvailable(char *message, char *phone)
 
 void TerminateSMSMessagePassing(void)
 {
-	terminated = 1;
+	terminated_generation = generation;
 }
 
 static int in_list(const char *sender, char numbers[][256], int count)

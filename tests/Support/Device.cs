@@ -15,10 +15,22 @@ namespace CallSMSBlocker.Tests
 	/// </summary>
 	public static class Device
 	{
+		/// <summary>
+		/// The program's folder, with the device's commands beside it.
+		/// </summary>
+		public static readonly string Program = Path.GetDirectoryName(typeof(Form1).Assembly.Location);
+
 		public static readonly string Root = Path.Combine(Path.GetTempPath(), "csb-tests-" + System.Diagnostics.Process.GetCurrentProcess().Id);
+
+		/// <summary>
+		/// The window's thread posts to itself, as under Application.Run, while the window runs
+		/// (OpenWindow, WaitFor); in between, the test runner keeps its own context.
+		/// </summary>
+		static SynchronizationContext window;
 
 		static Device()
 		{
+			WindowsFormsSynchronizationContext.AutoInstall = false;
 			Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));
 		}
 
@@ -31,7 +43,7 @@ namespace CallSMSBlocker.Tests
 			if (Directory.Exists(folder)) Directory.Delete(folder, true);
 			Directory.CreateDirectory(folder);
 			Environment.SetEnvironmentVariable("CSB_DEVICE_DIR", folder);
-			string lists = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "lists");
+			string lists = Path.Combine(Program, "lists");
 			if (Directory.Exists(lists)) Directory.Delete(lists, true);
 			Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(@"Software\Ralbevan", false);
 			Resources.LoadResource.Language = "en";
@@ -45,7 +57,7 @@ namespace CallSMSBlocker.Tests
 
 		public static string Lists
 		{
-			get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "lists"); }
+			get { return Path.Combine(Program, "lists"); }
 		}
 
 		/// <summary>
@@ -55,6 +67,7 @@ namespace CallSMSBlocker.Tests
 		/// </summary>
 		public static Form1 OpenWindow()
 		{
+			window = new WindowsFormsSynchronizationContext();
 			Form1 form = (Form1)FormatterServices.GetUninitializedObject(typeof(Form1));
 			typeof(Form).GetConstructor(Type.EmptyTypes).Invoke(form, null);
 			Set(form, "m_ExitToApp", false);
@@ -66,10 +79,13 @@ namespace CallSMSBlocker.Tests
 			Set(form, "tmpTxtBox", null);
 			Set(form, "storepath", "");
 			Set(form, "b_startintray", false);
-			Invoke(form, "InitializeComponent");
-			Invoke(form, "SetUpComponent");
-			form.Show();
-			Application.DoEvents();
+			InWindow(delegate
+			{
+				Invoke(form, "InitializeComponent");
+				Invoke(form, "SetUpComponent");
+				form.Show();
+				Application.DoEvents();
+			});
 			return form;
 		}
 
@@ -106,15 +122,24 @@ namespace CallSMSBlocker.Tests
 			while (!condition())
 			{
 				if (DateTime.Now > end) return false;
-				Application.DoEvents();
+				InWindow(Application.DoEvents);
 				Thread.Sleep(50);
 			}
 			return true;
 		}
 
+		static void InWindow(Action action)
+		{
+			SynchronizationContext previous = SynchronizationContext.Current;
+			SynchronizationContext.SetSynchronizationContext(window);
+			try { action(); }
+			finally { SynchronizationContext.SetSynchronizationContext(previous); }
+		}
+
 		/// <summary>
 		/// Runs open, which shows modal windows: each window that opens is handed to the next
-		/// answer, and each message box is closed. Returns the message boxes' texts.
+		/// answer, from its own message loop, and each message box is closed. Returns the
+		/// message boxes' texts.
 		/// </summary>
 		public static List<string> Modal(Action open, params Action<Form>[] answers)
 		{
@@ -135,7 +160,9 @@ namespace CallSMSBlocker.Tests
 					}
 					else if (next < answers.Length)
 					{
-						answers[next++](f);
+						Action<Form> answer = answers[next++];
+						Form window = f;
+						f.BeginInvoke((MethodInvoker)delegate { answer(window); });
 					}
 				}
 			};
@@ -150,7 +177,7 @@ namespace CallSMSBlocker.Tests
 		/// </summary>
 		public static void Command(string name, params string[] args)
 		{
-			var start = new System.Diagnostics.ProcessStartInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name));
+			var start = new System.Diagnostics.ProcessStartInfo(Path.Combine(Program, name));
 			start.UseShellExecute = false;
 			start.Arguments = string.Join(" ", Array.ConvertAll(args, a => "\"" + a + "\""));
 			start.EnvironmentVariables["CSB_DEVICE_DIR"] = Environment.GetEnvironmentVariable("CSB_DEVICE_DIR");
