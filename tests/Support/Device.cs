@@ -137,14 +137,14 @@ namespace CallSMSBlocker.Tests
 		}
 
 		/// <summary>
-		/// Runs open, which shows modal windows: each window that opens is handed to the next
+		/// Runs open, which shows modal windows: each window that opens from then on is handed to the next
 		/// answer, from its own message loop, and each message box is closed. Returns the
 		/// message boxes' texts.
 		/// </summary>
 		public static List<string> Modal(Action open, params Action<Form>[] answers)
 		{
 			List<string> messages = new List<string>();
-			HashSet<Form> seen = new HashSet<Form>();
+			HashSet<Form> seen = new HashSet<Form>(Application.OpenForms.Cast<Form>());
 			int next = 0;
 			var timer = new System.Windows.Forms.Timer();
 			timer.Interval = 100;
