@@ -8,11 +8,8 @@ LONG lineGetGeneralInfo(HLINE line, LINEGENERALINFO *info)
 	(void)line;
 	static const char *keys[] = { "Manufacturer", "Model", "Revision", "IMEI", "SubscriberNumber" };
 	DWORD total = info->dwTotalSize;
-	if (total < sizeof(LINEGENERALINFO))
+	if (!begin_struct(info, sizeof(LINEGENERALINFO)))
 		return LINEERR_STRUCTURETOOSMALL;
-	memset(info, 0, total);
-	info->dwTotalSize = total;
-	info->dwUsedSize = info->dwNeededSize = sizeof(LINEGENERALINFO);
 	DWORD *fields = &info->dwManufacturerSize;
 	for (int i = 0; i < 5; i++) {
 		char value[256];

@@ -323,11 +323,8 @@ LONG lineGetDevCaps(HLINEAPP h, DWORD device, DWORD version, DWORD ext, LINEDEVC
 	if (device != 0)
 		return LINEERR_BADDEVICEID;
 	DWORD total = caps->dwTotalSize;
-	if (total < sizeof(LINEDEVCAPS))
+	if (!begin_struct(caps, sizeof(LINEDEVCAPS)))
 		return LINEERR_STRUCTURETOOSMALL;
-	memset(caps, 0, total);
-	caps->dwTotalSize = total;
-	caps->dwUsedSize = caps->dwNeededSize = sizeof(LINEDEVCAPS);
 	put_string((uint8_t *)caps, total, &caps->dwUsedSize, &caps->dwNeededSize, &caps->dwProviderInfoSize, &caps->dwProviderInfoOffset, "Cellular TAPI Service Provider");
 	put_string((uint8_t *)caps, total, &caps->dwUsedSize, &caps->dwNeededSize, &caps->dwLineNameSize, &caps->dwLineNameOffset, "Cellular Line");
 	caps->dwStringFormat = STRINGFORMAT_UNICODE;
@@ -405,12 +402,9 @@ LONG lineGetCallInfo(HCALL call, LINECALLINFO *info)
 	DWORD total = info->dwTotalSize;
 	if (!call_owner_app(call))
 		result = LINEERR_INVALCALLHANDLE;
-	else if (total < sizeof(LINECALLINFO))
+	else if (!begin_struct(info, sizeof(LINECALLINFO)))
 		result = LINEERR_STRUCTURETOOSMALL;
 	else {
-		memset(info, 0, total);
-		info->dwTotalSize = total;
-		info->dwUsedSize = info->dwNeededSize = sizeof(LINECALLINFO);
 		info->hLine = LINE_HANDLE(0);
 		info->dwBearerMode = LINEBEARERMODE_VOICE;
 		info->dwMediaMode = LINEMEDIAMODE_INTERACTIVEVOICE;

@@ -4,6 +4,7 @@
 #define STUB_TAPI_H
 
 #include "device.h"
+#include <string.h>
 
 typedef DWORD HLINEAPP, HLINE, HCALL;
 
@@ -133,5 +134,18 @@ typedef struct {
 	WCHAR lpszShortName[MAX_LENGTH_OPERATOR_SHORT];
 	WCHAR lpszNumName[MAX_LENGTH_OPERATOR_NUMERIC];
 } LINEOPERATOR;
+
+/* Clears a variable-size structure that begins with dwTotalSize, dwNeededSize and dwUsedSize,
+   keeping its total size, its fixed part used; 0 when the fixed part does not fit. */
+static inline int begin_struct(void *structure, DWORD fixed)
+{
+	DWORD *sizes = structure, total = sizes[0];
+	if (total < fixed)
+		return 0;
+	memset(structure, 0, total);
+	sizes[0] = total;
+	sizes[1] = sizes[2] = fixed;
+	return 1;
+}
 
 #endif
