@@ -13,6 +13,7 @@ namespace CallSMSBlocker.Tests
 	{
 		Form1 form;
 		string listFile;
+		System.Collections.Generic.List<string> messages;
 
 		public DialogTests()
 		{
@@ -44,8 +45,6 @@ namespace CallSMSBlocker.Tests
 			Assert.Equal("Spam", lists.FocusedItem.Text);
 			messages = Device.Modal(() => Device.Invoke(form, "ctxLstChange_Click", null, EventArgs.Empty), answers);
 		}
-
-		System.Collections.Generic.List<string> messages;
 
 		[Fact]
 		public void ListEditorEditsRowsAndOkWritesTheFileWhileCancelLeavesIt()

@@ -153,21 +153,6 @@ int queue_take(const char *relative, char *first, size_t first_size, char *secon
 	return unlink(name) == 0;
 }
 
-void queue_clear(const char *relative)
-{
-	char folder[DEVICE_PATH_MAX], name[DEVICE_PATH_MAX + 300];
-	struct dirent **list;
-	snprintf(folder, sizeof folder, "%s/%s", device_folder(), relative);
-	int n = scandir(folder, &list, visible, alphasort);
-	for (int i = 0; i < n; i++) {
-		snprintf(name, sizeof name, "%s/%s", folder, list[i]->d_name);
-		unlink(name);
-		free(list[i]);
-	}
-	if (n > 0)
-		free(list);
-}
-
 size_t wcslen16(const WCHAR *s)
 {
 	size_t n = 0;

@@ -24,7 +24,6 @@ void device_info(const char *key, char *value, size_t size);
 /* Queue folders of one-message files, oldest first. */
 int queue_put(const char *relative, const char *first, const char *second);
 int queue_take(const char *relative, char *first, size_t first_size, char *second, size_t second_size);
-void queue_clear(const char *relative);
 
 /* UTF-16 <-> UTF-8. */
 void utf16_to_utf8(const WCHAR *in, size_t in_chars, char *out, size_t out_size);

@@ -37,7 +37,7 @@ namespace CallSMSBlocker.Tests
 		/// <summary>
 		/// Empties the device's folder, the lists folder and the program's settings.
 		/// </summary>
-		public static string Reset()
+		public static void Reset()
 		{
 			string folder = Path.Combine(Root, "device");
 			if (Directory.Exists(folder)) Directory.Delete(folder, true);
@@ -47,7 +47,6 @@ namespace CallSMSBlocker.Tests
 			if (Directory.Exists(lists)) Directory.Delete(lists, true);
 			Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(@"Software\Ralbevan", false);
 			Resources.LoadResource.Language = "en";
-			return folder;
 		}
 
 		public static string File(string relative)
