@@ -47,6 +47,7 @@ namespace CallSMSBlocker.Tests
 			Utility.RegSetting.SaveSetting(App, "Options", "ActionMode", 3);
 			Utility.RegSetting.SaveSetting(App, "Lists", "Count", 1);
 			Utility.RegSetting.SaveSetting(App, "Lists", "Active1", "Friends");
+			Utility.RegSetting.SaveSetting(App, "Options", "HiddenNumbers", true);
 			form = Device.OpenWindow();
 
 			Assert.Equal(new[] { "Main", "Log", "Lists", "Info" }, Field<TabControl>("tabctrl").TabPages.Cast<TabPage>().Select(p => p.Text));
@@ -54,7 +55,13 @@ namespace CallSMSBlocker.Tests
 			Assert.Equal(3, Field<ComboBox>("cboActiveMode").SelectedIndex);
 			Assert.True(Field<ListView>("lstLists").Items[0].Checked);
 			Assert.Equal("1", Field<Label>("lblCounterActiveNumbers").Text);
+			Assert.True(Field<CheckBox>("chkUnknowCaller").Checked);
+			Assert.True(Device.Get<Filter.CallFilter>(form, "cCallMgr").RejectUnknowCaller);
 			Assert.True(Device.Get<NotifyIconClient.NotifyIcon>(form, "notifyicon").Visible);
+
+			Field<ComboBox>("cboActiveMode").SelectedIndex = 1;
+			Assert.False(Field<CheckBox>("chkUnknowCaller").Visible);
+			Assert.False(Field<CheckBox>("chkUnknowCaller").Checked);
 		}
 
 		[Fact]

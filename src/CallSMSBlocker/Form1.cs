@@ -1151,7 +1151,7 @@ namespace CallSMSBlocker
 		private void cboActiveMode_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 			this.chkUnknowCaller.Visible = (this.cboActiveMode.SelectedIndex != 1);
-			if (this.chkUnknowCaller.Visible == false) {this.chkUnknowCaller.Checked=false;}
+			if (this.cboActiveMode.SelectedIndex == 1) {this.chkUnknowCaller.Checked=false;}
 			switch (this.cboActiveMode.SelectedIndex)
 			{
 				case 2:
