@@ -20,7 +20,7 @@ namespace CallSMSBlocker.Tests
 			Device.Reset();
 			Directory.CreateDirectory(Device.Lists);
 			listFile = Path.Combine(Device.Lists, "Spam.lst");
-			File.WriteAllLines(listFile, new[] { "Ann,111", "\"Rossi, Mario\",222" });
+			File.WriteAllLines(listFile, new[] { "Ann,111", "Broken", "\"Rossi, Mario\",222" });
 			form = Device.OpenWindow();
 		}
 
@@ -90,7 +90,7 @@ namespace CallSMSBlocker.Tests
 				"Ann\tFriends, Work\t111\t\t999\n" +
 				"Bo\tFamily\t555\t\t\n" +
 				"Cy\tWork\t\t777\t\n");
-			string[] all = null, ticked = null, work = null;
+			string[] all = null, ticked = null, work = null, stillTicked = null;
 			object[] categories = null;
 			string[] kept = null;
 			OpenEditor(editor =>
@@ -106,8 +106,10 @@ namespace CallSMSBlocker.Tests
 					categories = category.Items.Cast<object>().ToArray();
 					category.SelectedItem = "Work";
 					work = Rows(rows);
-					category.SelectedItem = "";
 					Click(picker, "ctxmnuSelectAll_Click");
+					category.SelectedItem = "";
+					stillTicked = rows.Items.Cast<ListViewItem>().Where(i => i.Checked).Select(i => i.SubItems[1].Text).ToArray();
+					category.SelectedItem = "Family";
 					Click(picker, "btnOk_Click");
 				});
 				kept = Rows(list);
@@ -117,6 +119,7 @@ namespace CallSMSBlocker.Tests
 			Assert.Equal(new[] { "Ann", "Bo" }, ticked);
 			Assert.Equal(new object[] { "", "Friends", "Work", "Family" }, categories);
 			Assert.Equal(new[] { "Ann|111", "Ann|999", "Cy|777" }, work);
+			Assert.Equal(new[] { "111", "999", "555", "777" }, stillTicked);
 			Assert.Equal(new[] { "Ann|111", "Rossi, Mario|222", "Bo|555", "Ann|999", "Cy|777" }, kept);
 		}
 

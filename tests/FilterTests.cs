@@ -67,13 +67,25 @@ namespace CallSMSBlocker.Tests
 			Assert.Contains("+12125551234\tDon't disturb", Read("sms/sent.txt"));
 		}
 
-		[Fact]
-		public void MuteLeavesTheCallRingingButListsIt()
+		/// <summary>
+		/// The device's ring volume.
+		/// </summary>
+		static int RingVolume
 		{
+			get { using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"ControlPanel\SoundCategories\Ring")) return (int)key.GetValue("InitVol"); }
+			set { using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"ControlPanel\SoundCategories\Ring")) key.SetValue("InitVol", value); }
+		}
+
+		[Fact]
+		public void MuteSilencesTheRingingCallUntilItEndsAndListsIt()
+		{
+			RingVolume = 4;
 			Field<ComboBox>("cboResponseCall").SelectedIndex = 1;
 			Device.Command("ring", "+12125551234", "John");
+			Assert.True(Device.WaitFor(() => Field<ListView>("lstCallLog").Items.Count == 1, 10));
+			Assert.Equal(0, RingVolume);
 			WaitForCallLog("rang until the caller gave up");
-			Assert.Equal(1, Field<ListView>("lstCallLog").Items.Count);
+			Assert.True(Device.WaitFor(() => RingVolume == 4, 10));
 		}
 
 		[Fact]

@@ -14,6 +14,8 @@ namespace CallSMSBlocker.Tests
 			Assert.Equal("\"Rossi, Mario\",,\"+39 333\",12", row);
 			Assert.Equal(new[] { "Rossi, Mario", "", "+39 333", "12" }, Utility.CSV.SplitRow(row));
 			Assert.Equal(new[] { "a" }, Utility.CSV.SplitRow("a,\"b,c"));
+			string[] quoted = { "Mario \"Bubba\"", "\"Bo\"", "say \"hi\", Cy" };
+			Assert.Equal(quoted, Utility.CSV.SplitRow(Utility.CSV.BuildRow(quoted)));
 		}
 
 		[Fact]

@@ -67,7 +67,7 @@ namespace CallSMSBlocker.Tests
 		[Fact]
 		public void OperatingModeTakesActiveNumbersFromTickedListsOrContacts()
 		{
-			WriteList("A", "Ann,+39 333-1234567", "Al,0611");
+			WriteList("A", "Ann,+39 333-1234567", "Broken", "Al,0611");
 			WriteList("B", "Bo,777");
 			File.WriteAllText(Device.File("contacts.txt"), "FileAs\tMobileTelephoneNumber\tHomeTelephoneNumber\nRossi\t111\t222\nVerdi\t\t333\n");
 			form = Device.OpenWindow();
@@ -129,6 +129,10 @@ namespace CallSMSBlocker.Tests
 			Click("btnAdd_Click");
 			name.Text = "Work";
 			Click("btnAdd_Click");
+			File.WriteAllText(Path.Combine(Device.Lists, "Work.lst"), "Bob,555\n");
+			name.Text = "Work";
+			Click("btnAdd_Click");
+			Assert.Equal("Bob,555\n", File.ReadAllText(Path.Combine(Device.Lists, "Work.lst")));
 			name.Text = "Home";
 			Click("btnAdd_Click");
 			name.Text = "Third";

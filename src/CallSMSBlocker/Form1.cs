@@ -1184,7 +1184,8 @@ namespace CallSMSBlocker
 		/// <summary>
 		/// New lists are refused once two exist. The file name is the trimmed text box content, and
 		/// the empty file is created before the item is added, so a failed create leaves the list
-		/// view unchanged.
+		/// view unchanged. A name whose list file exists is ignored like an empty one, so that
+		/// list keeps its numbers.
 		/// </summary>
 		private void btnAdd_Click(object sender, System.EventArgs e)
 		{
@@ -1195,7 +1196,7 @@ namespace CallSMSBlocker
 				return;
 			}
 			string sName = this.txtNumber.Text.Trim();
-			if (sName.Length==0) {return;}
+			if (sName.Length==0 || System.IO.File.Exists(this.storepath + sName +".lst")) {return;}
             System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
 			try
 			{
@@ -1474,8 +1475,8 @@ namespace CallSMSBlocker
 					{
 						// Any unreadable list file is skipped as a whole, and other checked lists
 						// still load. Each line is split as CSV and field 1 is taken as the
-						// number. A line with fewer than two fields throws, which ends reading
-						// that file, and the numbers read before it stay in the set.
+						// number. A line with fewer than two fields is skipped, and reading goes
+						// on with the next line.
 						try
 						{
 							string sListName = this.storepath + this.lstLists.Items[i].Text + ".lst";
@@ -1484,7 +1485,7 @@ namespace CallSMSBlocker
 							while(stmp!=null)
 							{
                                 string[] sFields = CallSMSBlocker.Utility.CSV.SplitRow(stmp);
-								this.AddStripNumber(ref oArr,sFields[1].ToString());
+								if (sFields.Length > 1) {this.AddStripNumber(ref oArr,sFields[1].ToString());}
 								stmp = sr.ReadLine();
 							}
 							sr.Close();

@@ -35,6 +35,10 @@ namespace CallSMSBlocker
         /// </summary>
         public ListView lstView;
         private bool initcategory=true;
+        /// <summary>
+        /// The ticked rows as "name\nnumber", kept while the category filter reloads the rows.
+        /// </summary>
+        private System.Collections.ArrayList ticked=new System.Collections.ArrayList();
 
 
         public frmContacts()
@@ -158,10 +162,11 @@ namespace CallSMSBlocker
         
         private void LoadContacts(string categoryselected)
         {
-            // Each load creates a new application object and logs on, reads the contacts, then
-            // logs off. Only the last object is disposed when the form closes.
+            // Each load disposes the previous application object, creates a new one and logs on,
+            // reads the contacts, then logs off. The last object is disposed when the form closes.
             Cursor.Current=Cursors.WaitCursor;
             //Instancia el Objeto
+            if (poApp!=null) {poApp.Dispose();}
             poApp=new POApplication();
 
             poApp.Logon();
@@ -171,6 +176,7 @@ namespace CallSMSBlocker
             // BeginUpdate and EndUpdate wrap the clear and refill so the list redraws once.
             lstContacts.BeginUpdate();
             //Limpiar ListView
+            KeepTicks();
             lstContacts.Items.Clear();
 
             // The category list is built only on the first load. Later loads run from
@@ -195,10 +201,14 @@ namespace CallSMSBlocker
                     AddCategory(contact);
                 }
 
-                // Categories holds all of a contact's categories in one comma-separated string, so
-                // IndexOf is a substring test and a name contained inside a longer category also
-                // matches. An empty selection shows every contact.
-                if (categoryselected == string.Empty || contact.Categories.IndexOf(categoryselected) !=-1)
+                // Categories holds all of a contact's categories in one comma-separated string; each
+                // is trimmed and must equal the selection. An empty selection shows every contact.
+                bool inCategory=(categoryselected == string.Empty);
+                foreach (string category in contact.Categories.Split(new char[] {','}))
+                {
+                    if (category.Trim() == categoryselected) {inCategory=true;}
+                }
+                if (inCategory)
                 {
                     AddItemListView(contact);
                 }
@@ -325,8 +335,9 @@ namespace CallSMSBlocker
         private void AddListViewItem(ListViewItem dInfo)
         {
             // A row starts ticked when the same name and number pair is already in lstView, so
-            // reopening the dialog shows what is already listed.
-            dInfo.Checked= IsInList(dInfo);
+            // reopening the dialog shows what is already listed, or when it was ticked before the
+            // category filter reloaded the rows.
+            dInfo.Checked= IsInList(dInfo) || ticked.Contains(dInfo.Text+"\n"+dInfo.SubItems[1].Text);
             lstContacts.Items.Add(dInfo);
         }
 
@@ -352,26 +363,40 @@ namespace CallSMSBlocker
 
         private void btnOk_Click(object sender, System.EventArgs e)
         {
-            for (int i=0;i<this.lstContacts.Items.Count;i++)
+            // Every ticked row is added, also one that the category filter hides now.
+            KeepTicks();
+            for (int i=0;i<ticked.Count;i++)
             {
-                if (this.lstContacts.Items[i].Checked)
+                string[] arr=((string)ticked[i]).Split('\n');
+                ListViewItem dInfo=new ListViewItem(arr);
+                // A pair that is already in lstView is skipped, so pressing Ok again adds no
+                // duplicates.
+                if (!IsInList(dInfo))
                 {
-                    string[] arr=new string[2];
-			
-                    arr[0]=lstContacts.Items[i].Text;
-                    arr[1]=lstContacts.Items[i].SubItems[1].Text;
-                    
-                    ListViewItem dInfo=new ListViewItem(arr);
-                    // A pair that is already in lstView is skipped, so pressing Ok again adds no
-                    // duplicates.
-                    if (!IsInList(dInfo))
-                    {
-                        this.lstView.Items.Add(dInfo);
-                    }
+                    this.lstView.Items.Add(dInfo);
                 }
             }
             // Setting DialogResult closes the modal form, and Closing then disposes poApp.
             this.DialogResult=DialogResult.OK;
+        }
+
+        /// <summary>
+        /// Takes the ticks of the rows shown into the ticked rows, in the order shown.
+        /// </summary>
+        private void KeepTicks()
+        {
+            for (int i=0;i<lstContacts.Items.Count;i++)
+            {
+                string row=lstContacts.Items[i].Text+"\n"+lstContacts.Items[i].SubItems[1].Text;
+                if (!lstContacts.Items[i].Checked)
+                {
+                    ticked.Remove(row);
+                }
+                else if (!ticked.Contains(row))
+                {
+                    ticked.Add(row);
+                }
+            }
         }
 
         /// <summary>

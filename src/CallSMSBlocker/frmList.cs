@@ -335,8 +335,8 @@ namespace CallSMSBlocker
 		//////////////////////////////////////////////////
 		public void LoadList()
 		{
-			// Any read or parse error ends loading quietly, so rows read before the error are kept
-			// and a missing file gives an empty list.
+			// Any read error ends loading quietly, so rows read before the error are kept and a
+			// missing file gives an empty list.
 			try{
 				StreamReader objSR = new StreamReader(this.sListPath);
 				string strContact = objSR.ReadLine();
@@ -345,10 +345,12 @@ namespace CallSMSBlocker
 					string[] item = CSV.SplitRow(strContact);
 					System.Windows.Forms.ListViewItem LV;
 					// Each row needs at least two fields: field 0 is the name and field 1 is the
-					// number.
-					LV = new System.Windows.Forms.ListViewItem(item[0].ToString());
-					this.lstContacts.Items.Add(LV);
-					LV.SubItems.Add(item[1].ToString());
+					// number; a row with fewer is skipped and loading goes on.
+					if (item.Length > 1){
+						LV = new System.Windows.Forms.ListViewItem(item[0].ToString());
+						this.lstContacts.Items.Add(LV);
+						LV.SubItems.Add(item[1].ToString());
+					}
 					strContact = objSR.ReadLine();
 				}
 				objSR.Close();

@@ -112,6 +112,7 @@ namespace CallSMSBlocker
 			if(Filter.SMSHelper.ReplyText != ""){
 				this.txtReply.Text = Filter.SMSHelper.ReplyText;
 			}
+			this.lblChars.Text = this.txtReply.Text.Length.ToString();
 
 			this.lblCounter.Text = Resources.LoadResource.GetString("frmTextSMS.lblCounter");
 			this.lblTitle.Text = Resources.LoadResource.GetString("frmTextSMS.lblTitle");
@@ -119,13 +120,16 @@ namespace CallSMSBlocker
 		}
 
 		/// <summary>
-		/// Draws a double black frame in place of the missing border. It works from the clip
-		/// rectangle, so a partial repaint draws the frame around only that part.
+		/// Draws a double black frame in place of the missing border, around the whole form also
+		/// when only a part of it is repainted.
 		/// </summary>
 		private void frmTextSMS_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
 		{
-			e.Graphics.DrawRectangle(new Pen(Color.Black), e.ClipRectangle.X + 1, e.ClipRectangle.Y + 1, e.ClipRectangle.Width - 2, e.ClipRectangle.Height - 2);
-			e.Graphics.DrawRectangle(new Pen(Color.Black), e.ClipRectangle.X + 2, e.ClipRectangle.Y + 2, e.ClipRectangle.Width - 4, e.ClipRectangle.Height - 4);
+			using (Pen pen = new Pen(Color.Black))
+			{
+				e.Graphics.DrawRectangle(pen, this.ClientRectangle.X + 1, this.ClientRectangle.Y + 1, this.ClientRectangle.Width - 2, this.ClientRectangle.Height - 2);
+				e.Graphics.DrawRectangle(pen, this.ClientRectangle.X + 2, this.ClientRectangle.Y + 2, this.ClientRectangle.Width - 4, this.ClientRectangle.Height - 4);
+			}
 		}
 	}
 }

@@ -38,6 +38,7 @@ namespace CallSMSBlocker.Filter
 		eResponseAction m_ResponseAction;
 
 		int oldvolume = 5;
+		bool m_Muted = false;
 
 		public CallFilter()
 		{
@@ -50,8 +51,17 @@ namespace CallSMSBlocker.Filter
 			SetCellLine();
 		}
 
+		/// <summary>
+		/// Also gives back the ring volume that a muted call took, when the call ends or the
+		/// program exits.
+		/// </summary>
 		public void Shutdown()
 		{
+			if (m_Muted)
+			{
+				RestoreVolume();
+				m_Muted = false;
+			}
 			tapi.Shutdown();
 			tapi = null;
 		}
@@ -156,7 +166,8 @@ namespace CallSMSBlocker.Filter
 			if (state==LINECALLSTATE.IDLE)
 			{
 				// When a call ends, waits three seconds, restarts cprog.exe and rebuilds the whole
-				// TAPI session, which also rescans devices and raises DeviceInfo again.
+				// TAPI session, which also rescans devices, raises DeviceInfo again and restores a
+				// muted ring volume.
 				Thread.Sleep(3000);
 				ReleaseOwner();
 				Shutdown();
@@ -255,7 +266,7 @@ namespace CallSMSBlocker.Filter
 		
 		/// <summary>
 		/// cprog.exe is killed before taking ownership so the call can be controlled here; the SMS
-		/// reply target is read before Hangup.
+		/// reply target is read before Hangup. Mute silences the ring until the call ends.
 		/// </summary>
 		void Response()
 		{
@@ -271,6 +282,10 @@ namespace CallSMSBlocker.Filter
 					string sSMSTo = call.CallerID;
 					call.Hangup();
                     SMSHelper.SendSMS(sSMSTo);
+					break;
+				case eResponseAction.Mute:
+					SetMute();
+					m_Muted = true;
 					break;
 				default:
 					break;

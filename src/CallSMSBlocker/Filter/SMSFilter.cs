@@ -113,9 +113,9 @@ namespace CallSMSBlocker.Filter
 		string StripNumber(string phonenr)
 		{
 			string nr="";
-			// A "<" at position 0 is not treated as a bracket, and the whole string is used
-			// unchanged.
-			if (phonenr.IndexOf("<")>0)
+			// A "<" anywhere, also at position 0 when no name comes before it, starts the number;
+			// without one the whole string is used unchanged.
+			if (phonenr.IndexOf("<")>=0)
 			{
 				int itemp = phonenr.IndexOf("<");
 				int ituemp = phonenr.IndexOf(">");

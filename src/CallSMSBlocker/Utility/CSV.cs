@@ -9,12 +9,13 @@ namespace CallSMSBlocker.Utility
     // build a row CSV formatted
     private static string QuoteString(Object inString)
     {
-      // look for delimiter in the string
+      // look for delimiter or quote in the string
       if (inString.ToString().IndexOf(' ') > -1 ||
-        inString.ToString().IndexOf(',') > -1)
+        inString.ToString().IndexOf(',') > -1 ||
+        inString.ToString().IndexOf('"') > -1)
       {
-        // found it, so wrap it in quotes
-        return "\"" + inString.ToString() + "\"";
+        // found it, so wrap it in quotes, doubling the quotes it holds
+        return "\"" + inString.ToString().Replace("\"", "\"\"") + "\"";
       }
       else
       {
@@ -57,29 +58,30 @@ namespace CallSMSBlocker.Utility
       // look for quote bounded variables...
       for (int i = 0; i < rows.Length; i++)
       {
-        // A lone '"' both starts and ends with a quote, so it is taken as a single entry.
-        if (rows[i].StartsWith("\""))
+        // A piece ends its quoted field when it ends in an odd number of quotes, since quotes
+        // inside the field are doubled; a lone '"' only opens one.
+        if (!runningString && rows[i].StartsWith("\""))
         {
-          if (rows[i].EndsWith("\""))
+          if (ClosesQuote(rows[i].Substring(1)))
           {
             // single entry string
-            returnValue.Add(rows[i].Trim(new char[] {'"'}));
+            returnValue.Add(rows[i].Substring(1, rows[i].Length - 2).Replace("\"\"", "\""));
           }
           else
           {
             // start of a multi-entry string
-            runString = rows[i].TrimStart(new char[] {'"'});
+            runString = rows[i].Substring(1);
             runningString = true;
           }
         }
         else if (runningString)
         {
-          if (rows[i].EndsWith("\""))
+          if (ClosesQuote(rows[i]))
           {
             // The comma removed by Split is restored between joined pieces, so "a,b" comes back
             // whole.
-            returnValue.Add(runString + "," +
-              rows[i].TrimEnd(new char[] {'"'}));
+            returnValue.Add((runString + "," +
+              rows[i].Substring(0, rows[i].Length - 1)).Replace("\"\"", "\""));
             runningString = false;
           }
           else
@@ -95,6 +97,12 @@ namespace CallSMSBlocker.Utility
 
       // An unterminated quoted field at the end is dropped.
       return (string[])returnValue.ToArray(typeof(string));
+    }
+
+    private static bool ClosesQuote(string piece)
+    {
+      int quotes = piece.Length - piece.TrimEnd(new char[] {'"'}).Length;
+      return quotes % 2 == 1;
     }
   }
 }

@@ -29,10 +29,12 @@ namespace CallSMSBlocker.Utility
             regpath += AppName + "\\" + Section;
             // CreateSubKey makes the key if absent, so even a read creates it.
             rk = Registry.Registry.LocalMachine.CreateSubKey(regpath);
+            object Value = rk.GetValue(Key);
+            rk.Close();
             // A missing value returns the default's text, never null.
-            if (rk.GetValue(Key) == null)
+            if (Value == null)
                 return Default.ToString();
-            else return rk.GetValue(Key).ToString();
+            else return Value.ToString();
         }
         public static void SaveSetting(string AppName, string Section, string Key, Object Value)
         {
@@ -42,6 +44,7 @@ namespace CallSMSBlocker.Utility
             regpath += AppName + "\\" + Section;
             rk = Registry.Registry.LocalMachine.CreateSubKey(regpath);
             rk.SetValue(Key, Value);
+            rk.Close();
         }
     }
 }
