@@ -1329,24 +1329,24 @@ namespace CallSMSBlocker
 			int iActionMode=0;
 			int iActionCall=0;
 			int iActionSMS=0;
-			bool iRejectHiddenNumber=false;
-			bool iSMSFlt=true;
-			bool iCallFlt=true;
+			bool bRejectHiddenNumber=false;
+			bool bSMSFlt=true;
+			bool bCallFlt=true;
 
 			CallSMSBlocker.Resources.LoadResource.Language = CallSMSBlocker.Utility.RegSetting.GetSetting(AppTitle,"Options","Language","en");
 			CallSMSBlocker.Filter.SMSHelper.ReplyText= CallSMSBlocker.Utility.RegSetting.GetSetting(AppTitle,"Options","ReplyText","Don't disturb");
 			iActionMode = CallSMSBlocker.Utility.RegSetting.GetSetting(AppTitle,"Options","ActionMode",0);
-			iRejectHiddenNumber = CallSMSBlocker.Utility.RegSetting.GetSetting(AppTitle,"Options","HiddenNumbers",false);
+			bRejectHiddenNumber = CallSMSBlocker.Utility.RegSetting.GetSetting(AppTitle,"Options","HiddenNumbers",false);
 			b_startintray = CallSMSBlocker.Utility.RegSetting.GetSetting(AppTitle,"Options","InTray",false);
 			// The language menu item is found by reflection as "mnuLang" plus the culture name,
 			// compared without regard to case; "zh-CHS" and "zh-CHT" lose their "zh-" to match
 			// mnuLangCHS and mnuLangCHT.
 			System.Windows.Forms.MenuItem m_lang = this.GetControlByName("mnuLang" + CallSMSBlocker.Resources.LoadResource.Language.Replace("zh-", "")) as System.Windows.Forms.MenuItem;
 			m_lang.Checked=true;
-			iCallFlt = CallSMSBlocker.Utility.RegSetting.GetSetting(AppTitle,"CallFilter","Enable",true);
+			bCallFlt = CallSMSBlocker.Utility.RegSetting.GetSetting(AppTitle,"CallFilter","Enable",true);
 			iActionCall = CallSMSBlocker.Utility.RegSetting.GetSetting(AppTitle,"CallFilter","Action",0);
 
-			iSMSFlt = CallSMSBlocker.Utility.RegSetting.GetSetting(AppTitle,"SMSFilter","Enable",true);
+			bSMSFlt = CallSMSBlocker.Utility.RegSetting.GetSetting(AppTitle,"SMSFilter","Enable",true);
 			iActionSMS = CallSMSBlocker.Utility.RegSetting.GetSetting(AppTitle,"SMSFilter","Action",0);
 			
             int iCount = CallSMSBlocker.Utility.RegSetting.GetSetting(AppTitle, "Lists", "Count", 0);
@@ -1366,9 +1366,9 @@ namespace CallSMSBlocker
 			this.cboActiveMode.SelectedIndex=iActionMode;
 			this.cboResponseCall.SelectedIndex=iActionCall;
 			this.cboResponseSMS.SelectedIndex=iActionSMS;
-			this.chkEnabledCallFilter.Checked = iCallFlt;
-			this.chkEnabledSMSFilter.Checked = iSMSFlt;
-			this.chkUnknowCaller.Checked= iRejectHiddenNumber;
+			this.chkEnabledCallFilter.Checked = bCallFlt;
+			this.chkEnabledSMSFilter.Checked = bSMSFlt;
+			this.chkUnknowCaller.Checked= bRejectHiddenNumber;
 			this.mnuOptionMin.Checked = b_startintray;
 		}
 		/// <summary>
@@ -1421,46 +1421,46 @@ namespace CallSMSBlocker
 				PocketOutlook.ItemCollection m_Items = m_App.GetDefaultFolder(olFolderContacts).Items;
 				for(int i = 0; i < m_Items.Count; i++)
 				{
-					PocketOutlook.Contact m_NamedItems = (PocketOutlook.Contact)m_Items.Item(i+1);
-					if (m_NamedItems.HomeTelephoneNumber.Length != 0)
+					PocketOutlook.Contact m_Contact = (PocketOutlook.Contact)m_Items.Item(i+1);
+					if (m_Contact.HomeTelephoneNumber.Length != 0)
 					{
-						AddStripNumber(ref oArr, m_NamedItems.HomeTelephoneNumber);
+						AddStripNumber(ref oArr, m_Contact.HomeTelephoneNumber);
 					}
-					if (m_NamedItems.Home2TelephoneNumber.Length != 0)
+					if (m_Contact.Home2TelephoneNumber.Length != 0)
 					{
-						AddStripNumber(ref oArr, m_NamedItems.Home2TelephoneNumber);
+						AddStripNumber(ref oArr, m_Contact.Home2TelephoneNumber);
 					}
-					if (m_NamedItems.HomeFaxNumber.Length != 0)
+					if (m_Contact.HomeFaxNumber.Length != 0)
 					{
-						AddStripNumber(ref oArr, m_NamedItems.HomeFaxNumber);
+						AddStripNumber(ref oArr, m_Contact.HomeFaxNumber);
 					}
-					if (m_NamedItems.MobileTelephoneNumber.Length != 0)
+					if (m_Contact.MobileTelephoneNumber.Length != 0)
 					{
-						AddStripNumber(ref oArr, m_NamedItems.MobileTelephoneNumber);
+						AddStripNumber(ref oArr, m_Contact.MobileTelephoneNumber);
 					}
-					if (m_NamedItems.RadioTelephoneNumber.Length != 0)
+					if (m_Contact.RadioTelephoneNumber.Length != 0)
 					{
-						AddStripNumber(ref oArr, m_NamedItems.RadioTelephoneNumber);
+						AddStripNumber(ref oArr, m_Contact.RadioTelephoneNumber);
 					}
-					if (m_NamedItems.BusinessTelephoneNumber.Length != 0)
+					if (m_Contact.BusinessTelephoneNumber.Length != 0)
 					{
-						AddStripNumber(ref oArr, m_NamedItems.BusinessTelephoneNumber);
+						AddStripNumber(ref oArr, m_Contact.BusinessTelephoneNumber);
 					}
-					if (m_NamedItems.Business2TelephoneNumber.Length != 0)
+					if (m_Contact.Business2TelephoneNumber.Length != 0)
 					{
-						AddStripNumber(ref oArr, m_NamedItems.Business2TelephoneNumber);
+						AddStripNumber(ref oArr, m_Contact.Business2TelephoneNumber);
 					}
-					if (m_NamedItems.BusinessFaxNumber.Length != 0)
+					if (m_Contact.BusinessFaxNumber.Length != 0)
 					{
-						AddStripNumber(ref oArr, m_NamedItems.BusinessFaxNumber);
+						AddStripNumber(ref oArr, m_Contact.BusinessFaxNumber);
 					}
-					if (m_NamedItems.CarTelephoneNumber.Length != 0)
+					if (m_Contact.CarTelephoneNumber.Length != 0)
 					{
-						AddStripNumber(ref oArr, m_NamedItems.CarTelephoneNumber);
+						AddStripNumber(ref oArr, m_Contact.CarTelephoneNumber);
 					}
-					if (m_NamedItems.PagerNumber.Length!= 0)
+					if (m_Contact.PagerNumber.Length!= 0)
 					{
-						AddStripNumber(ref oArr, m_NamedItems.PagerNumber);
+						AddStripNumber(ref oArr, m_Contact.PagerNumber);
 					}
 				}
 				m_App.Logoff();

@@ -404,19 +404,19 @@ namespace CallSMSBlocker
 		//////////////////////////////////////////////////
 		// Switch between short view/long view
 		//////////////////////////////////////////////////
-		private void SwitchView(bool iShortView)
+		private void SwitchView(bool bShortView)
 		{
-			this.lstContacts.Visible = !iShortView;
-			this.btnContacts.Visible = !iShortView;
-			this.btnNew.Visible = !iShortView;
-			this.btnOk.Visible = !iShortView;
+			this.lstContacts.Visible = !bShortView;
+			this.btnContacts.Visible = !bShortView;
+			this.btnNew.Visible = !bShortView;
+			this.btnOk.Visible = !bShortView;
 			
-			this.btnSave.Visible = iShortView;
-			this.btnCancelNew.Visible = iShortView;
-			this.txtNumber.Visible = iShortView;
-			this.txtName.Visible = iShortView;
-			this.lblNumber.Visible = iShortView;
-			this.lblName.Visible = iShortView;
+			this.btnSave.Visible = bShortView;
+			this.btnCancelNew.Visible = bShortView;
+			this.txtNumber.Visible = bShortView;
+			this.txtName.Visible = bShortView;
+			this.lblNumber.Visible = bShortView;
+			this.lblName.Visible = bShortView;
 		}
 
 		//////////////////////////////////////////////////

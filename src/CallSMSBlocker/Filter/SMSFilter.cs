@@ -117,9 +117,9 @@ namespace CallSMSBlocker.Filter
 			// without one the whole string is used unchanged.
 			if (phonenr.IndexOf("<")>=0)
 			{
-				int itemp = phonenr.IndexOf("<");
-				int ituemp = phonenr.IndexOf(">");
-				nr = phonenr.Substring(itemp+1,ituemp-(itemp+1));
+				int iStart = phonenr.IndexOf("<");
+				int iEnd = phonenr.IndexOf(">");
+				nr = phonenr.Substring(iStart+1,iEnd-(iStart+1));
 			}
 			else
 			{
