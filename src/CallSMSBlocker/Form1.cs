@@ -1150,24 +1150,24 @@ namespace CallSMSBlocker
 		/// </summary>
 		private void cboActiveMode_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
-			this.chkUnknowCaller.Visible = (this.cboActiveMode.SelectedIndex != 1);
-			if (this.cboActiveMode.SelectedIndex == 1) {this.chkUnknowCaller.Checked=false;}
+			this.chkUnknowCaller.Visible = (this.cboActiveMode.SelectedIndex != (int)Filter.eActionMode.RejectAll);
+			if (this.cboActiveMode.SelectedIndex == (int)Filter.eActionMode.RejectAll) {this.chkUnknowCaller.Checked=false;}
 			switch (this.cboActiveMode.SelectedIndex)
 			{
-				case 2:
+				case (int)Filter.eActionMode.AcceptFromList:
 				{
 					this.ActiveLists(false);
 					break;
 				}
-				case 3:
+				case (int)Filter.eActionMode.RejectFromList:
 				{
 					this.ActiveLists(false);
 					break;
 				}
 				// Contacts mode ignores user lists: all checks are cleared and the set is rebuilt
 				// from the address book. Clearing the checks fires lstLists_ItemCheck, which does
-				// nothing here because the mode is not 2 or 3.
-				case 4:
+				// nothing here because the mode is neither list mode.
+				case (int)Filter.eActionMode.AcceptOnlyContacts:
 				{
 					for (int i =0;i< this.lstLists.Items.Count;i++)
 					{
@@ -1227,7 +1227,7 @@ namespace CallSMSBlocker
 		/// </summary>
 		private void lstLists_ItemCheck(object sender, System.Windows.Forms.ItemCheckedEventArgs e)
 		{
-			if ((this.cboActiveMode.SelectedIndex == 2)|| (this.cboActiveMode.SelectedIndex == 3))
+			if ((this.cboActiveMode.SelectedIndex == (int)Filter.eActionMode.AcceptFromList)|| (this.cboActiveMode.SelectedIndex == (int)Filter.eActionMode.RejectFromList))
 			{
 				this.ActiveLists(false);
 			}
@@ -1836,27 +1836,27 @@ namespace CallSMSBlocker
 
 		private void ctxTrayMode0_Click(object sender, System.EventArgs e)
 		{
-			this.cboActiveMode.SelectedIndex= 0;
+			this.cboActiveMode.SelectedIndex= (int)Filter.eActionMode.AcceptAll;
 		}
 
 		private void ctxTrayMode1_Click(object sender, System.EventArgs e)
 		{
-			this.cboActiveMode.SelectedIndex= 1;
+			this.cboActiveMode.SelectedIndex= (int)Filter.eActionMode.RejectAll;
 		}
 
 		private void ctxTrayMode2_Click(object sender, System.EventArgs e)
 		{
-			this.cboActiveMode.SelectedIndex= 2;
+			this.cboActiveMode.SelectedIndex= (int)Filter.eActionMode.AcceptFromList;
 		}
 
 		private void ctxTrayMode3_Click(object sender, System.EventArgs e)
 		{
-			this.cboActiveMode.SelectedIndex= 3;
+			this.cboActiveMode.SelectedIndex= (int)Filter.eActionMode.RejectFromList;
 		}
 
 		private void ctxTrayMode4_Click(object sender, System.EventArgs e)
 		{
-			this.cboActiveMode.SelectedIndex= 4;
+			this.cboActiveMode.SelectedIndex= (int)Filter.eActionMode.AcceptOnlyContacts;
 		}
 		[DllImport("coredll.dll")]
 		private static extern bool SetForegroundWindow(IntPtr hWnd);
