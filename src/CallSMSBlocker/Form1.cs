@@ -1485,7 +1485,7 @@ namespace CallSMSBlocker
 							while(stmp!=null)
 							{
                                 string[] sFields = CallSMSBlocker.Utility.CSV.SplitRow(stmp);
-								if (sFields.Length > 1) {this.AddStripNumber(ref oArr,sFields[1].ToString());}
+								if (sFields.Length > 1) {this.AddStripNumber(ref oArr,sFields[1]);}
 								stmp = sr.ReadLine();
 							}
 							sr.Close();
@@ -1689,20 +1689,16 @@ namespace CallSMSBlocker
 		}
 		private string AppPath()
 		{
-			string sReturn="";
-			string sPath = "";
-			sPath =	System.Reflection.Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName;
-			sReturn = Path.GetDirectoryName(sPath);
+			string sPath = System.Reflection.Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName;
+			string sReturn = Path.GetDirectoryName(sPath);
 			if (!sReturn.EndsWith("\\")) {sReturn =sReturn + "\\";}
 			return sReturn;
 		}
 
 		private string AppName()
 		{
-			string sReturn="";
-			sReturn = System.Reflection.Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName;
-			sReturn= Path.GetFileNameWithoutExtension(sReturn);
-			return sReturn;
+			string sPath = System.Reflection.Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName;
+			return Path.GetFileNameWithoutExtension(sPath);
 		}
 		/// <summary>
 		/// Finds a field of this form by name, ignoring case, and returns null when no field has
@@ -1741,7 +1737,7 @@ namespace CallSMSBlocker
 		/// <summary>
 		/// Normalises one phone number and appends it to the list used for matching. Nothing is
 		/// added once the list already holds more than ten entries. Leading zeros are trimmed, and
-		/// then only the characters '0' to '9' (codes 48 to 57) are kept. For example, "0 12-34"
+		/// then only the characters '0' to '9' are kept. For example, "0 12-34"
 		/// becomes "1234". If no digit survives, nothing is added, so a number made only of
 		/// punctuation leaves the list unchanged.
 		/// </summary>
@@ -1761,8 +1757,7 @@ namespace CallSMSBlocker
 			number=number.TrimStart('0');
 			for (int i=0;i < number.Length;i++)
 			{
-				long l = System.Convert.ToInt64(number[i]);
-				if ( l>=48 && l<=57)
+				if (number[i]>='0' && number[i]<='9')
 				{
 					sNumber = sNumber +number[i];
 				}

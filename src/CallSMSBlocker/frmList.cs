@@ -347,9 +347,9 @@ namespace CallSMSBlocker
 					// Each row needs at least two fields: field 0 is the name and field 1 is the
 					// number; a row with fewer is skipped and loading goes on.
 					if (item.Length > 1){
-						LV = new System.Windows.Forms.ListViewItem(item[0].ToString());
+						LV = new System.Windows.Forms.ListViewItem(item[0]);
 						this.lstContacts.Items.Add(LV);
-						LV.SubItems.Add(item[1].ToString());
+						LV.SubItems.Add(item[1]);
 					}
 					strContact = objSR.ReadLine();
 				}

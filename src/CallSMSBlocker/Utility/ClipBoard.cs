@@ -116,9 +116,7 @@ namespace CallSMSBlocker.Utility
 		/// <returns>New Pointer to allocated memory.</returns>
 		private static IntPtr LocalAlloc(MemoryAllocFlags uFlags, int uBytes)
 		{
-			IntPtr hMemory = IntPtr.Zero;
-			hMemory = LocalAllocCE((int)uFlags, uBytes);
-			return hMemory;
+			return LocalAllocCE((int)uFlags, uBytes);
 		}
 		#endregion
 

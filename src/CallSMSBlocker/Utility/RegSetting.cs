@@ -33,7 +33,7 @@ namespace CallSMSBlocker.Utility
             rk.Close();
             // A missing value returns the default's text, never null.
             if (Value == null)
-                return Default.ToString();
+                return Default;
             else return Value.ToString();
         }
         public static void SaveSetting(string AppName, string Section, string Key, Object Value)
